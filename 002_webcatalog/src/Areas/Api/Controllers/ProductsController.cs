@@ -48,7 +48,7 @@ namespace web_catalog.Areas.Api.Controllers
                 ImagePath = _context.Images.FirstOrDefault(i => i.ProductId == p.Id) != null ? 
                     _context.Images.FirstOrDefault(i => i.ProductId == p.Id).Path : null,
                 p.Availability
-            }).Where(p => regionId != -1 ? p.Availability.Exists(a => a.RegionId == regionId) : true).ToArrayAsync());
+            }).Where(p => regionId != -1 ? p.Availability.Any(a => a.RegionId == regionId) : true).ToArrayAsync());
         }
 
         [HttpGet("{id}/availability")]

@@ -1,0 +1,8 @@
+namespace web_catalog.Models
+{
+    public class Brand
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+    }
+}
