@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Threading.Tasks;
 using Xunit;
 using web_catalog.Models;
