@@ -78,19 +78,16 @@ namespace web_catalog.Tests
             return client;
         }
 
+        /// <summary>
+        /// Posts the login form with its antiforgery token.
+        /// </summary>
         public static async Task<HttpResponseMessage> Login(HttpClient client, string password, string query = "")
         {
-            return await PostForm(client, "/Account/Login" + query, "/Account/Login",
-                new Dictionary<string, string> { ["password"] = password });
-        }
-
-        /// <summary>
-        /// Posts the form of the page at formUrl with its antiforgery token.
-        /// </summary>
-        public static async Task<HttpResponseMessage> PostForm(HttpClient client, string url, string formUrl, Dictionary<string, string> fields)
-        {
-            fields["__RequestVerificationToken"] = Token(await client.GetStringAsync(formUrl));
-            return await client.PostAsync(url, new FormUrlEncodedContent(fields));
+            return await client.PostAsync("/Account/Login" + query, new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["password"] = password,
+                ["__RequestVerificationToken"] = Token(await client.GetStringAsync("/Account/Login"))
+            }));
         }
 
         public static string Token(string html)
