@@ -26,8 +26,7 @@ namespace web_catalog.Areas.Api.Controllers
         public async Task<JsonResult> API_GetSpecGroups()
         {
             // Only Id, IsMain and Name are selected; an empty table yields an empty JSON array.
-            JsonResult jr = Json(await _context.SpecGroups.Select(sg => new { sg.Id, sg.IsMain, sg.Name }).ToArrayAsync());
-            return jr;
+            return Json(await _context.SpecGroups.Select(sg => new { sg.Id, sg.IsMain, sg.Name }).ToArrayAsync());
         }        
     }
 }

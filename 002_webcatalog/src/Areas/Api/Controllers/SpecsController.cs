@@ -24,8 +24,7 @@ namespace web_catalog.Areas.Api.Controllers
         {
             // The group's name is nested under Group. EF Core turns the navigation into a join, so
             // no Include is needed.
-            JsonResult jr = Json(await _context.Specs.Select(s => new { s.Id, s.Name, Group = new { s.Group.Name } }).ToArrayAsync());
-            return jr;
+            return Json(await _context.Specs.Select(s => new { s.Id, s.Name, Group = new { s.Group.Name } }).ToArrayAsync());
         }        
     }
 }

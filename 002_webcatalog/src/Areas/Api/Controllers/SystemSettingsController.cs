@@ -24,8 +24,7 @@ namespace web_catalog.Areas.Api.Controllers
         {
             // Every setting row is returned unfiltered as Id, Key and Value. An empty table gives
             // an empty array.
-            JsonResult jr = Json(await _context.SystemSettings.Select(ss => new { ss.Id, ss.Key, ss.Value }).ToArrayAsync());
-            return jr;
+            return Json(await _context.SystemSettings.Select(ss => new { ss.Id, ss.Key, ss.Value }).ToArrayAsync());
         }        
     }
 }
