@@ -45,14 +45,14 @@ namespace web_catalog.Areas.Api.Controllers
             if (image != null) {
                 // Each product's files sit in their own folder under the web root, keyed by
                 // ProductId.
-                string fileDir = Path.Combine(_hostingEnvironment.WebRootPath, "images", "product", image.ProductId.ToString(), image.Path);   
+                string filePath = Path.Combine(_hostingEnvironment.WebRootPath, "images", "product", image.ProductId.ToString(), image.Path);   
                 _context.Images.Remove(image);
                 await _context.SaveChangesAsync();
                 // The row is already saved as deleted, so a 500 from here means the record is gone
                 // but the file may remain.
-                if (System.IO.File.Exists(fileDir)) {
+                if (System.IO.File.Exists(filePath)) {
                     try {
-                        System.IO.File.Delete(fileDir);
+                        System.IO.File.Delete(filePath);
                     } catch {
                         return StatusCode(500);
                     }

@@ -36,7 +36,7 @@ namespace web_catalog.Areas.Api.Controllers
         public async Task<JsonResult> API_GetRegionAddresses(int id)
         {
             // RegionId is kept in the projection so the Where after Select can filter on it.
-            var addresses = await _context.RegionAddresses.Select(rp => new { rp.Id, rp.Name, rp.Address, rp.RegionId }).Where(rp => rp.RegionId == id).ToArrayAsync();
+            var addresses = await _context.RegionAddresses.Select(ra => new { ra.Id, ra.Name, ra.Address, ra.RegionId }).Where(ra => ra.RegionId == id).ToArrayAsync();
             return Json(addresses);
         }
 
@@ -128,7 +128,7 @@ namespace web_catalog.Areas.Api.Controllers
         [HttpGet("{id}/mails")]
         public async Task<JsonResult> API_GetRegionMails(int id)
         {
-            var mails = await _context.RegionMails.Select(rp => new { rp.Id, rp.Name, rp.Mail, rp.RegionId }).Where(rp => rp.RegionId == id).ToArrayAsync();
+            var mails = await _context.RegionMails.Select(rm => new { rm.Id, rm.Name, rm.Mail, rm.RegionId }).Where(rm => rm.RegionId == id).ToArrayAsync();
             return Json(mails);
         }
 
@@ -147,10 +147,10 @@ namespace web_catalog.Areas.Api.Controllers
         [HttpDelete("mails/{id}")]
         public async Task<IActionResult> API_DeleteRegionMail(int id)
         {
-            var regionPhone = await _context.RegionMails.FindAsync(id);
-            if (regionPhone != null)
+            var regionMail = await _context.RegionMails.FindAsync(id);
+            if (regionMail != null)
             {
-                _context.RegionMails.Remove(regionPhone);
+                _context.RegionMails.Remove(regionMail);
                 await _context.SaveChangesAsync();
                 return Ok();
             }
