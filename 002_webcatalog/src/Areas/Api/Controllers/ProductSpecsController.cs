@@ -40,7 +40,7 @@ namespace web_catalog.Areas.Api.Controllers
             return Json(productSpecs);
         }
 
-        #region GT
+        #region Get by product
         // GET: Api/ProductSpecs/5
         [HttpGet("{id}")]
         public async Task<JsonResult> API_GetProductSpecs(int id)
