@@ -81,7 +81,7 @@ namespace web_catalog.Controllers
                 // Every found product gains one view, saved before the page is built; an unknown
                 // id counts nothing.
                 product.Views++;
-                product = _context.Update(product).Entity;
+                _context.Update(product);
                 await _context.SaveChangesAsync();
 
                 ViewData["Phones"] = await _context.SystemSettings

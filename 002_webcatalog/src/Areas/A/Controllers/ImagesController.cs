@@ -83,8 +83,7 @@ namespace web_catalog.Areas.A.Controllers
         #region Helpers
         void CompressImage(string path)
         {
-            ImageOptimizer i = new ImageOptimizer();
-            i.LosslessCompress(path);
+            new ImageOptimizer().LosslessCompress(path);
         }
 
         private static bool IsRasterImageExtension(string extension)
